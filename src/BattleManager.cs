@@ -77,7 +77,7 @@ public class BattleManager : MonoBehaviour
         }
 
         // 2. Применяем стартовые бусты от способностей и снаряжения.
-        ApplyAllStartBoosters(combatants);
+        BoosterManager.CalculateAndApplyBoosters(combatants);
 
         Debug.Log("--- Бой начался ---");
 
