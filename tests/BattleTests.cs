@@ -1,4 +1,5 @@
 using System.Linq;
+using StandIn;
 using UnityEngine;
 using Xunit;
 
@@ -51,7 +52,13 @@ public class BattleTests : SceneTest
         var (scene, play) = Battle();
         Assert.Equal(Enemy.IntentType.LightAttack, scene.Dragon.CurrentIntent);
 
-        play.Run("light");
+        Engine.MoveMouse(BattleScene.DragonPoint);
+        Engine.MouseDown(0);
+        play.Frame();
+        Engine.MouseUp(0);
+        Frames(play, 45);
+        Assert.Equal(100, scene.Player.Health); // the dragon waits its delay of a second
+        play.Settle();
         Assert.Equal("75", scene.PlayerHealth.text);
         Assert.Equal(Enemy.IntentType.HeavyAttack, scene.Dragon.CurrentIntent);
 
