@@ -314,7 +314,6 @@ namespace UnityEngine
     public class SpriteRenderer : Component
     {
         public Color color { get; set; } = Color.white;
-        public Sprite sprite { get; set; }
     }
 
     /// <summary>A blank placeholder: there is no art here.</summary>
