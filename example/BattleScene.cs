@@ -1,6 +1,7 @@
 // The engine's part of the start: builds in code what the battle scene and the asset files would
 // hold, its serialized fields set before Awake as a scene load does.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using StandIn;
 using TMPro;
@@ -42,11 +43,14 @@ public class BattleScene
         scene.Inventory = ScriptableObject.CreateInstance<PlayerAbilityInventory>();
         scene.Inventory.unlockedAbilities = new();
         scene.Inventory.activeLoadout = new();
-        foreach (string name in loadout.Where(name => scene.Database.allAbilities.All(a => a.displayName != name)))
+        var chosen = new List<AbilityDefinition>();
+        foreach (string name in loadout)
         {
-            Console.WriteLine($"No ability named {name}: skipped.");
+            var ability = scene.Database.allAbilities.Find(a => a.displayName == name);
+            if (ability == null) { Console.WriteLine($"No ability named {name}: skipped."); }
+            else { chosen.Add(ability); }
         }
-        scene.Inventory.SetActiveLoadout(scene.Database.allAbilities.Where(a => loadout.Contains(a.displayName)).ToList());
+        scene.Inventory.SetActiveLoadout(chosen);
 
         var camera = new GameObject("Main Camera") { tag = "MainCamera" };
         camera.transform.position = new Vector3(0, 0, -10);
