@@ -25,7 +25,6 @@ public abstract class SceneTest : IDisposable
     public void Dispose()
     {
         Application.logMessageReceived -= Record;
-        Engine.Unload();
     }
 
     void Record(string message, string stackTrace, LogType type) => Log.Add(message);
