@@ -74,11 +74,12 @@ public class PlayerEntity : CombatEntity
         if (!_isMyTurn)
             return;
 
-        // Right click is read first; on that frame the turn ends and the left click is still read,
-        // but TryAttack would act after the turn is over.
+        // Right click is read first; a block ends the turn, so on that frame the left click is
+        // not read and no attack follows it.
         HandleRightClick();
 
-        HandleLeftClick();
+        if (_isMyTurn)
+            HandleLeftClick();
 
         if (IsBlocking)
         {

@@ -46,6 +46,21 @@ public class BattleTests : SceneTest
     }
 
     [Fact]
+    public void BlockOnTheFrameOfAnAttacksReleaseIsTheTurnsOnlyAction()
+    {
+        var (scene, play) = Battle();
+        Engine.MoveMouse(BattleScene.DragonPoint);
+        Engine.MouseDown(0);
+        play.Frame();
+        Engine.MouseDown(1);
+        Engine.MouseUp(0);
+        play.Frame();
+        play.Settle();
+        Assert.Equal("100", scene.DragonHealth.text);
+        Assert.Equal("88", scene.PlayerHealth.text);
+    }
+
+    [Fact]
     public void DragonHitsWithTheIntentDrawnAtTheRoundStart()
     {
         Random.InitState(3); // intents: light, then heavy
