@@ -147,8 +147,8 @@ public class Enemy : CombatEntity
 
             Sequence damageSequence = DOTween.Sequence();
             damageSequence.Append(transform.DOPunchScale(-_punchScale, _animationDuration * 2, 5, 0.1f));
-            damageSequence.Join(_spriteRenderer.DOColor(UnityEngine.Color.red, _animationDuration));
-            damageSequence.Append(_spriteRenderer.DOColor(UnityEngine.Color.white, _animationDuration));
+            damageSequence.Join(_spriteRenderer.DOColor(Color.red, _animationDuration));
+            damageSequence.Append(_spriteRenderer.DOColor(Color.white, _animationDuration));
             damageSequence.Play();
         }
 
