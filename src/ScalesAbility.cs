@@ -6,7 +6,7 @@ using UnityEngine;
 public class ScalesAbility : AbilityBase
 {
     /// <summary>
-    /// Multiplier on incoming damage: 0.9 turns 25 into 23 after rounding.
+    /// Multiplier on incoming damage: 0.9 turns 25 into 22 after rounding (22.5 rounds to even).
     /// </summary>
     [SerializeField]
     private float _defenseMultiplier = 0.9f;
