@@ -89,7 +89,6 @@ public class CombatEntity : MonoBehaviour
     }
 
     // Получить и обработать урон
-    // </summary>
     public virtual int TakeDamage(int damage)
     {
         //Позволяет другим системам (например, ScalesAbility) модифицировать урон
